@@ -1,0 +1,9 @@
+namespace CustomContent
+{
+    /// <summary>
+    /// An empty type with no members.
+    /// </summary>
+    public class PlaceholderType
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using EXE;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace GameMachine
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    public class Class1
+    {
+        public Class1()
+        {
+
+        }
+    }
+}

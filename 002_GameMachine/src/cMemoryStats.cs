@@ -1,0 +1,14 @@
+namespace GameMachine
+{
+    /// <summary>
+    /// Contains no members or behaviour.
+    /// </summary>
+    public class cMemoryStats
+    {
+        public cMemoryStats()
+        {
+
+        }
+
+    }
+}
