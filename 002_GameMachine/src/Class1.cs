@@ -1,4 +1,3 @@
-using EXE;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

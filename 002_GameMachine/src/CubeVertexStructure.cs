@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using EXE;
 using SkinnedModel;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;

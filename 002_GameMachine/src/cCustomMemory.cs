@@ -1,4 +1,3 @@
-using FirstDrop;
 using Microsoft.Xna.Framework;
 
 

@@ -12,8 +12,11 @@ namespace GameMachine
     /// </summary>
     public class cFrameSlicer
     {
-        [DllImport("KERNEL32")]
-        private static extern bool QueryPerformanceCounter(out long lpPerformanceCount);
+        private static bool QueryPerformanceCounter(out long lpPerformanceCount)
+        {
+            lpPerformanceCount = System.Diagnostics.Stopwatch.GetTimestamp();
+            return true;
+        }
 
         float millisecondsPerPixel;
 

@@ -1,4 +1,3 @@
-using EXE;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 

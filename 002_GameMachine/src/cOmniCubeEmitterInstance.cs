@@ -69,9 +69,9 @@ namespace GameMachine
         {
             // Components are drawn uniformly in [-0.5, 0.5) and then normalised, so directions are
             // not spread evenly over the sphere. An all-zero draw would give a NaN direction.
-            _emitDirection = Vector3.Normalize(new Vector3((float)e.NextDouble() - 0.5f, (float)e.NextDouble() - 0.5f, (float)e.NextDouble() - 0.5f));
-            Vector3 offsetForCenter = _emitDirection * _emissionOffset;
-            // Clamping each axis separately squares the sphere of radius _emissionOffset into a
+            _emitDirection = Vector3.Normalize(new Vector3((float)rnd.NextDouble() - 0.5f, (float)rnd.NextDouble() - 0.5f, (float)rnd.NextDouble() - 0.5f));
+            Vector3 offsetForCenter = _emitDirection * _offset;
+            // Clamping each axis separately squares the sphere of radius _offset into a
             // cube. For example, direction (0.8, 0.6, 0) with offset 1 and saturation 0.5 gives a
             // start offset of (0.5, 0.5, 0), while the velocity keeps the unclamped direction.
             offsetForCenter.X = MathHelper.Clamp(offsetForCenter.X, -_emissionOffsetSaturation, _emissionOffsetSaturation);

@@ -1,0 +1,9 @@
+namespace GameMachine.Graphics.GraphicFX
+{
+    /// <summary>
+    /// The kind of a particle effect (cParticleEffect._particleType).
+    /// </summary>
+    public enum ParticleEffectType
+    {
+    }
+}
