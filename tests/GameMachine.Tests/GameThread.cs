@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Concurrent;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using GameMachine;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+/// <summary>
+/// A game as a game that uses the engine makes it: a window with a device, content in "Content".
+/// </summary>
+public sealed class TestGame : Game
+{
+    public readonly GraphicsDeviceManager Graphics;
+
+    public TestGame()
+    {
+        Graphics = new GraphicsDeviceManager(this) { PreferredBackBufferWidth = 320, PreferredBackBufferHeight = 240 };
+        Content.RootDirectory = "Content";
+    }
+}
+
+/// <summary>
+/// MonoGame binds its OpenGL context to the thread that made the game, so one thread makes the
+/// test game and runs every test's body on it.
+/// </summary>
+public static class GameThread
+{
+    static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+    static TestGame game;
+
+    static GameThread()
+    {
+        var thread = new Thread(() =>
+        {
+            game = new TestGame();
+            game.RunOneFrame();
+            foreach (Action action in work.GetConsumingEnumerable())
+                action();
+        });
+        thread.IsBackground = true;
+        thread.Start();
+    }
+
+    public static void Run(Action<TestGame> body)
+    {
+        ExceptionDispatchInfo failure = null;
+        using (var done = new ManualResetEventSlim())
+        {
+            work.Add(() =>
+            {
+                try { body(game); }
+                catch (Exception e) { failure = ExceptionDispatchInfo.Capture(e); }
+                finally { done.Set(); }
+            });
+            done.Wait();
+        }
+        failure?.Throw();
+    }
+
+    /// <summary>
+    /// A machine made the way a game makes it, in the test game.
+    /// </summary>
+    public static void RunWithMachine(Action<TestGame, cGameMachine> body)
+    {
+        Run(g => body(g, new cGameMachine(g, g.Graphics)));
+    }
+
+    /// <summary>
+    /// The pixels of the render target that is set now (the machine's base target after
+    /// setBaseRenderTarget), or of the back buffer where none is.
+    /// </summary>
+    public static Color[] Pixels(GraphicsDevice device)
+    {
+        var bindings = device.GetRenderTargets();
+        if (bindings.Length == 0)
+        {
+            var back = new Color[device.PresentationParameters.BackBufferWidth * device.PresentationParameters.BackBufferHeight];
+            device.GetBackBufferData(back);
+            return back;
+        }
+        var target = (RenderTarget2D)bindings[0].RenderTarget;
+        var data = new Color[target.Width * target.Height];
+        target.GetData(data);
+        return data;
+    }
+
+    public static Color At(Color[] pixels, GraphicsDevice device, int x, int y)
+    {
+        int width = device.GetRenderTargets().Length > 0 ? ((Texture2D)device.GetRenderTargets()[0].RenderTarget).Width : device.PresentationParameters.BackBufferWidth;
+        return pixels[y * width + x];
+    }
+}
+
+[CollectionDefinition("Game", DisableParallelization = true)]
+public class GameCollection
+{
+}
