@@ -53,9 +53,10 @@ namespace GameMachine
             // Each word is stored with one leading separator, which becomes '\n' when that word
             // has to start a new line.
             line.Append(' ');
-            for (i = 0; i < text.Length; i++)
+            // The end of the text closes the last word like a space, so it is measured too.
+            for (i = 0; i <= text.Length; i++)
             {
-                if (text[i] != ' ')
+                if (i < text.Length && text[i] != ' ')
                 {
                     line.Append(text[i]);
                 }
@@ -66,12 +67,12 @@ namespace GameMachine
                     try  // for language characters
                     {
                         // The measured text is the current line including the new word. On
-                        // overflow, copy is reset, but the new word is not added back to it, so
-                        // the next line's measure starts at the word after it.
+                        // overflow, the new word starts the next line and its measure.
                         if ((int)font.MeasureString(copy.ToString()).X > width)
                         {
                             line[0] = '\n';
                             copy.Length = 0;
+                            copy.Append(line, 1, line.Length - 1);
                         }
                     }
                     catch (ArgumentException)
@@ -106,6 +107,7 @@ namespace GameMachine
                         {
                             line[0] = '\n';
                             copy.Length = 0;
+                            copy.Append(line, 1, line.Length - 1);
                         }
                     }
 
@@ -114,14 +116,8 @@ namespace GameMachine
                     line.Append(' ');
                 }
             }
-            // This drops the separator in front of the first word. When the text had no spaces, it
-            // drops the one in front of the single remaining word instead.
-            if (result.Length > 0)
-                result.Remove(0, 1);
-            else
-                line.Remove(0, 1);
-            // The last word is appended without a width check.
-            result.Append(line);
+            // This drops the separator in front of the first word.
+            result.Remove(0, 1);
 
             return result.ToString();
         }

@@ -13,10 +13,11 @@ namespace GameMachine
 
 
         /// <summary>
-        /// The frame slicer is never created here, so frameSlicer returns null.
+        /// Creates the frame slicer that frameSlicer returns.
         /// </summary>
         public cDebugToolKit(GraphicsDevice gDevice)
         {
+            _frameSlicer = new cFrameSlicer(gDevice);
         }        
     }
 }

@@ -14,7 +14,8 @@ namespace GameMachine
     {
         private static bool QueryPerformanceCounter(out long lpPerformanceCount)
         {
-            lpPerformanceCount = System.Diagnostics.Stopwatch.GetTimestamp();
+            // In microseconds, the unit that readers divide by 1000 to show milliseconds.
+            lpPerformanceCount = (long)(System.Diagnostics.Stopwatch.GetTimestamp() * (1000000.0 / System.Diagnostics.Stopwatch.Frequency));
             return true;
         }
 
@@ -93,10 +94,10 @@ namespace GameMachine
                 //adapt from timer resolution to millisecond
                 lineLength = (int)(((_bar1.duration[i] / 1000f)) / millisecondsPerPixel);
 
-                // The x offset is a raw performance counter difference, not a value converted to
-                // pixels.
+                // The x offset is the time since the frame started, converted to pixels like the
+                // length.
                 gProcessor.spriteBatch.Draw(barElement,
-                                            new Vector2(leftSpace + (_bar1.startTime[i] - frameStartTime), 40),
+                                            new Vector2(leftSpace + (_bar1.startTime[i] - frameStartTime) / 1000f / millisecondsPerPixel, 40),
                                            null,
                                            _bar1.colors[i],
                                             0,

@@ -11,7 +11,8 @@ namespace GameMachine
     {
         private static bool QueryPerformanceCounter(out long lpPerformanceCount)
         {
-            lpPerformanceCount = System.Diagnostics.Stopwatch.GetTimestamp();
+            // In microseconds, the unit that readers divide by 1000 to show milliseconds.
+            lpPerformanceCount = (long)(System.Diagnostics.Stopwatch.GetTimestamp() * (1000000.0 / System.Diagnostics.Stopwatch.Frequency));
             return true;
         }
 
