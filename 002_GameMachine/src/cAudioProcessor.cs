@@ -750,10 +750,10 @@ namespace GameMachine
 
 
             // Starts the next track 2 seconds before the listed length, so it fades in while the
-            // current one ends. For example, a 120 s track hands over at 118 s. This reads
-            // trackList even when it is empty.
-            if (currentTrackTime > trackList[currentTrack].length - 2
-                && !trackListStop)
+            // current one ends. For example, a 120 s track hands over at 118 s. trackList is read
+            // only while a track list plays.
+            if (!trackListStop
+                && currentTrackTime > trackList[currentTrack].length - 2)
                 playTrackList();
 
 
