@@ -608,8 +608,9 @@ namespace GameMachine {
 		/// </summary>
 		/// <param name="amount"></param>
 		public void cameraStrafeLeft(float amount) {
-			// The direction uses only yaw and ignores pitch, so strafing stays horizontal.
-			Vector3 moveDirection =  Vector3.Normalize(new Vector3((float)Math.Cos(cameraRotation.Y), 0, (float)Math.Sin(cameraRotation.Y)));			
+			// The direction is the camera's right for its yaw alone, ignoring pitch, so strafing
+			// stays horizontal.
+			Vector3 moveDirection =  Vector3.Normalize(new Vector3((float)Math.Cos(cameraRotation.Y), 0, -(float)Math.Sin(cameraRotation.Y)));			
 			_cameraPosition -= moveDirection * amount;
 			cameraUpdateView();
 		}
@@ -806,6 +807,10 @@ namespace GameMachine {
             // Vertex colors stay on after this call, so later draws that use defaultEffect must
             // set VertexColorEnabled themselves.
             defaultEffect.VertexColorEnabled = true;
+            // The ray is given in world space and drawn in its own colour, whatever the last
+            // primitive left in the effect.
+            defaultEffect.TextureEnabled = false;
+            defaultEffect.World = Matrix.Identity;
             defaultEffect.Projection = cameraProjection;
             defaultEffect.View = cameraView;
             foreach (EffectPass currentPass in defaultEffect.CurrentTechnique.Passes) {

@@ -83,6 +83,10 @@ public static class GameThread
         var target = (RenderTarget2D)bindings[0].RenderTarget;
         var data = new Color[target.Width * target.Height];
         target.GetData(data);
+        // Reading binds the target's texture behind the device's back: forget the bound textures
+        // so the next draw binds its own again.
+        device.Textures[0] = null;
+        device.Textures[1] = null;
         return data;
     }
 
