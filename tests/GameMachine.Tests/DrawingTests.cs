@@ -8,16 +8,6 @@ using Xunit;
 [Collection("Game")]
 public class DrawingTests
 {
-    static int count(Color[] pixels, int width, Rectangle area, Func<Color, bool> match)
-    {
-        int n = 0;
-        for (int y = area.Top; y < area.Bottom; y++)
-            for (int x = area.Left; x < area.Right; x++)
-                if (match(pixels[y * width + x]))
-                    n++;
-        return n;
-    }
-
     [Fact]
     public void SpritesTextAndRectanglesLandInTheBaseTarget()
     {
@@ -50,11 +40,11 @@ public class DrawingTests
             Assert.Equal(Color.Black, at(120, 60));
             Func<Color, bool> white = c => c.R > 200 && c.G > 200 && c.B > 200;
             Func<Color, bool> red = c => c.R > 200 && c.G < 60;
-            Assert.InRange(count(pixels, 320, new Rectangle(10, 100, 60, 25), white), 30, 800);
-            Assert.InRange(count(pixels, 320, new Rectangle(160, 100, 70, 30), red), 10, 800);
-            Assert.InRange(count(pixels, 320, new Rectangle(160, 100, 70, 30), white), 30, 800);
-            Assert.InRange(count(pixels, 320, new Rectangle(10, 150, 70, 25), white), 30, 800);
-            Assert.Equal(0, count(pixels, 320, new Rectangle(0, 195, 320, 30), c => c != Color.Black));
+            Assert.InRange(GameThread.Count(pixels, new Rectangle(10, 100, 60, 25), white), 30, 800);
+            Assert.InRange(GameThread.Count(pixels, new Rectangle(160, 100, 70, 30), red), 10, 800);
+            Assert.InRange(GameThread.Count(pixels, new Rectangle(160, 100, 70, 30), white), 30, 800);
+            Assert.InRange(GameThread.Count(pixels, new Rectangle(10, 150, 70, 25), white), 30, 800);
+            Assert.Equal(0, GameThread.Count(pixels, new Rectangle(0, 195, 320, 30), c => c != Color.Black));
 
             g.clearDebugStrings();
             device.Clear(Color.Black);

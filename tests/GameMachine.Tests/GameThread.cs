@@ -90,10 +90,30 @@ public static class GameThread
         return data;
     }
 
-    public static Color At(Color[] pixels, GraphicsDevice device, int x, int y)
+    /// <summary>
+    /// The machine's base target after draw ran inside an open sprite batch on black.
+    /// </summary>
+    public static Color[] Drawn(cGraphicProcessor g, Action draw)
     {
-        int width = device.GetRenderTargets().Length > 0 ? ((Texture2D)device.GetRenderTargets()[0].RenderTarget).Width : device.PresentationParameters.BackBufferWidth;
-        return pixels[y * width + x];
+        g.setBaseRenderTarget();
+        g.graphicsDevice.Clear(Color.Black);
+        g.spriteBatchBegin();
+        draw();
+        g.spriteBatchEnd();
+        return Pixels(g.graphicsDevice);
+    }
+
+    /// <summary>
+    /// How many pixels of a 320-wide image inside area match.
+    /// </summary>
+    public static int Count(Color[] pixels, Rectangle area, Func<Color, bool> match)
+    {
+        int n = 0;
+        for (int y = area.Top; y < area.Bottom; y++)
+            for (int x = area.Left; x < area.Right; x++)
+                if (match(pixels[y * 320 + x]))
+                    n++;
+        return n;
     }
 }
 

@@ -8,16 +8,6 @@ using Xunit;
 [Collection("Game")]
 public class HudTests
 {
-    static Color[] drawn(cGraphicProcessor g, Action draw)
-    {
-        g.setBaseRenderTarget();
-        g.graphicsDevice.Clear(Color.Black);
-        g.spriteBatchBegin();
-        draw();
-        g.spriteBatchEnd();
-        return GameThread.Pixels(g.graphicsDevice);
-    }
-
     static Texture2D filled(GraphicsDevice device, int width, int height, Func<int, Color> colourOfRow)
     {
         var texture = new Texture2D(device, width, height);
@@ -37,21 +27,21 @@ public class HudTests
             var across = new cGraphicalBar_Horizontal(new Rectangle(100, 150, 200, 10), 120, null, white, Color.Orange);
             Func<Color[], int, int, Color> at = (p, x, y) => p[y * 320 + x];
 
-            Color[] full = drawn(g, () => { bar.draw(g); across.draw(g); });
+            Color[] full = GameThread.Drawn(g, () => { bar.draw(g); across.draw(g); });
             Assert.Equal(Color.Lime, at(full, 15, 20));
             Assert.Equal(Color.Red, at(full, 15, 10));
             Assert.Equal(Color.Orange, at(full, 290, 155));
 
             bar.value = 30;
             across.value = 30;
-            Color[] quarter = drawn(g, () => { bar.draw(g); across.draw(g); });
+            Color[] quarter = GameThread.Drawn(g, () => { bar.draw(g); across.draw(g); });
             Assert.Equal(Color.Lime, at(quarter, 15, 100));
             Assert.Equal(Color.Black, at(quarter, 15, 80));
             Assert.Equal(Color.Orange, at(quarter, 145, 155));
             Assert.Equal(Color.Black, at(quarter, 155, 155));
 
             bar.changePosition(50, 10);
-            Color[] moved = drawn(g, () => bar.drawWithAlpha(g, 0.5f));
+            Color[] moved = GameThread.Drawn(g, () => bar.drawWithAlpha(g, 0.5f));
             Assert.Equal(Color.Black, at(moved, 15, 100));
             Assert.InRange(at(moved, 55, 100).G, 120, 135);
             Assert.Equal(Color.Black, at(moved, 55, 80));
@@ -67,7 +57,7 @@ public class HudTests
             var text = new cScrollingText(g.currentFont, "Scroll", 200, new Vector2(100, 100), 1.0f);
             Func<int> left = () =>
             {
-                Color[] p = drawn(g, () => text.draw(g, Color.White));
+                Color[] p = GameThread.Drawn(g, () => text.draw(g, Color.White));
                 for (int x = 0; x < 320; x++)
                     for (int y = 100; y < 125; y++)
                         if (p[y * 320 + x].R > 200)

@@ -153,29 +153,9 @@ public class MenuTests
         });
     }
 
-    static int count(Color[] pixels, Rectangle area, Func<Color, bool> match)
-    {
-        int n = 0;
-        for (int y = area.Top; y < area.Bottom; y++)
-            for (int x = area.Left; x < area.Right; x++)
-                if (match(pixels[y * 320 + x]))
-                    n++;
-        return n;
-    }
-
     static readonly Func<Color, bool> yellow = c => c.R > 200 && c.G > 200 && c.B < 60;
     static readonly Func<Color, bool> white = c => c.R > 200 && c.G > 200 && c.B > 200;
     static readonly Func<Color, bool> red = c => c.R > 200 && c.G < 60 && c.B < 60;
-
-    static Color[] drawn(cGraphicProcessor g, Action draw)
-    {
-        g.setBaseRenderTarget();
-        g.graphicsDevice.Clear(Color.Black);
-        g.spriteBatchBegin();
-        draw();
-        g.spriteBatchEnd();
-        return GameThread.Pixels(g.graphicsDevice);
-    }
 
     [Fact]
     public void MenuDrawsRowsAndTheSelectionInItsColour()
@@ -185,27 +165,27 @@ public class MenuTests
             var g = gm.graphicProcessor;
             int line = g.currentFont.LineSpacing;
             cMenu menu = build(g.currentFont, cMenu.SelectedMenuItemEffect.none);
-            Color[] pixels = drawn(g, () => menu.draw(g));
+            Color[] pixels = GameThread.Drawn(g, () => menu.draw(g));
             var row0 = new Rectangle(0, 0, 320, line);
             var row1 = new Rectangle(0, line, 320, line);
-            Assert.True(count(pixels, row0, yellow) > 20);
-            Assert.Equal(0, count(pixels, row0, white));
-            Assert.True(count(pixels, row1, white) > 20);
-            Assert.Equal(0, count(pixels, row1, yellow));
-            int plainWidth = count(pixels, row0, yellow);
+            Assert.True(GameThread.Count(pixels, row0, yellow) > 20);
+            Assert.Equal(0, GameThread.Count(pixels, row0, white));
+            Assert.True(GameThread.Count(pixels, row1, white) > 20);
+            Assert.Equal(0, GameThread.Count(pixels, row1, yellow));
+            int plainWidth = GameThread.Count(pixels, row0, yellow);
 
             menu.cycleSelectedColor(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1)), Color.Red, Color.Blue, 1);
-            Assert.True(count(drawn(g, () => menu.draw(g)), row0, red) > 20);
+            Assert.True(GameThread.Count(GameThread.Drawn(g, () => menu.draw(g)), row0, red) > 20);
 
             cMenu bouncing = build(g.currentFont, cMenu.SelectedMenuItemEffect.bounce);
             bouncing.updateTimer(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.4)));
-            Assert.True(count(drawn(g, () => bouncing.draw(g)), new Rectangle(0, 0, 320, line + 8), yellow) > plainWidth * 1.3);
+            Assert.True(GameThread.Count(GameThread.Drawn(g, () => bouncing.draw(g)), new Rectangle(0, 0, 320, line + 8), yellow) > plainWidth * 1.3);
 
-            Color[] horizontal = drawn(g, () => menu.drawHorizontal(g));
-            Assert.True(count(horizontal, row0, white) > 40);
-            Assert.True(count(horizontal, row0, red) > 20);
-            Assert.Equal(0, count(horizontal, new Rectangle(0, line + 4, 320, line), c => c != Color.Black));
-            Assert.True(count(drawn(g, () => bouncing.drawHorizontal(g)), new Rectangle(0, 0, 320, line + 8), yellow) > plainWidth * 1.3);
+            Color[] horizontal = GameThread.Drawn(g, () => menu.drawHorizontal(g));
+            Assert.True(GameThread.Count(horizontal, row0, white) > 40);
+            Assert.True(GameThread.Count(horizontal, row0, red) > 20);
+            Assert.Equal(0, GameThread.Count(horizontal, new Rectangle(0, line + 4, 320, line), c => c != Color.Black));
+            Assert.True(GameThread.Count(GameThread.Drawn(g, () => bouncing.drawHorizontal(g)), new Rectangle(0, 0, 320, line + 8), yellow) > plainWidth * 1.3);
 
             Texture2D texture = menu.createTexture(g, Color.Navy, 200, 100);
             var data = new Color[200 * 100];
