@@ -49,6 +49,7 @@ namespace GameMachine
         public override void update(GameTime gameTime)
         {
             _age += (float)gameTime.ElapsedGameTime.TotalSeconds;
+            removeDeadParticles();
                 if (_active)
                 {
 
@@ -73,28 +74,28 @@ namespace GameMachine
                         if ((spherePosition.X - (cubePosition.X  - cubeEdgeLength * 0.5f)) < sphereRadius)
                         {
                             float adjaCath = ((cubeEdgeLength/2) - (cubePosition.X - spherePosition.X));
-                            // Math.Acos only accepts values from -1 to 1. A larger adjaCath gives
-                            // NaN, which then spreads into the brush.
-                            float angleBoutA = (float)Math.Acos(adjaCath);
-                            leftBrush.Y += (float)Math.Sin(angleBoutA);
+                            // The face cuts the sphere on a circle of radius
+                            // sphereRadius * sin(acos(distance / sphereRadius)).
+                            float angleBoutA = (float)Math.Acos(adjaCath / sphereRadius);
+                            leftBrush.Y += sphereRadius * (float)Math.Sin(angleBoutA);
                         }
                         if ((cubePosition.X + cubeEdgeLength * 0.5f - spherePosition.X) < sphereRadius)
                         {
                             float adjaCath = ((cubeEdgeLength/2) - (spherePosition.X - cubePosition.X));
-                            float angleBoutA = (float)Math.Acos(adjaCath);                          
-                            rightBrush.Y += (float)Math.Sin(angleBoutA);                         
+                            float angleBoutA = (float)Math.Acos(adjaCath / sphereRadius);                          
+                            rightBrush.Y += sphereRadius * (float)Math.Sin(angleBoutA);                         
                         }
                         if ((spherePosition.Y - (cubePosition.Y - cubeEdgeLength * 0.5f)) < sphereRadius)
                         {
                             float adjaCath = ((cubeEdgeLength/2) - (cubePosition.Y - spherePosition.Y));
-                            float angleBoutA = (float)Math.Acos(adjaCath);                         
-                            bottomBrush.Y += (float)Math.Sin(angleBoutA);
+                            float angleBoutA = (float)Math.Acos(adjaCath / sphereRadius);                         
+                            bottomBrush.Y += sphereRadius * (float)Math.Sin(angleBoutA);
                         }
                         if ((cubePosition.Y  + cubeEdgeLength * 0.5f- spherePosition.Y) < sphereRadius)
                         {
                             float adjaCath = ((cubeEdgeLength/2) - (spherePosition.Y - cubePosition.Y));
-                            float angleBoutA = (float)Math.Acos(adjaCath);                          
-                            topBrush.X += (float)Math.Sin(angleBoutA);
+                            float angleBoutA = (float)Math.Acos(adjaCath / sphereRadius);                          
+                            topBrush.X += sphereRadius * (float)Math.Sin(angleBoutA);
                         }
 
                         // These are the distances from the sphere centre to each cube face. A
@@ -116,19 +117,18 @@ namespace GameMachine
         }
         protected override void setupParticle()
         {                     
+            Vector3 brush = Vector3.Transform(rightBrush, Quaternion.CreateFromAxisAngle(Vector3.UnitX,rightAngle));
             for (int i = 0; i < 4; i++)
             {              
-                Vector3.Transform(rightBrush, Quaternion.CreateFromAxisAngle(Vector3.UnitX,rightAngle));               
-                 // Places the particles on the cube's right face plane at the sphere's height,
-                 // shifted by rightBrush.
-                 particles[_creationIndex * 4 + i].position = spherePosition + Vector3.UnitX * (cubeEdgeLength * 0.5f - (spherePosition.X - cubePosition.X))   + rightBrush;
+                 // Places the particles on the cube's right face plane, on the ring of radius
+                 // rightBrush around the sphere's centre, turned by rightAngle.
+                 particles[_creationIndex * 4 + i].position = spherePosition + Vector3.UnitX * (cubeEdgeLength * 0.5f - (spherePosition.X - cubePosition.X))   + brush;
                  particles[_creationIndex * 4 + i].velocity = Vector3.Zero;
                  particles[_creationIndex * 4 + i].creationTime = _age;
                  particles[_creationIndex * 4 + i].color = _emitColor;
-                 // Moves the angle on for each vertex written, so the four vertices of one
-                 // particle get different angles.
-                 rightAngle += 0.15f;
             }         
+            // Moves the angle on once per particle, so its four vertices share one angle.
+            rightAngle += 0.15f;
         }
 
     }

@@ -272,6 +272,7 @@ namespace GameMachine
             // Age keeps running while inactive, because death timing and particle lifetimes are
             // measured against it.
             _age += (float)gameTime.ElapsedGameTime.TotalSeconds;
+            removeDeadParticles();
             if (_active)
             {
                 _position += _velocity * (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -368,14 +369,12 @@ namespace GameMachine
         /// </summary>
         public virtual void removeDeadParticles()
         {
-            int checkedParticles = 0;
-            // Advances past expired particles from the oldest one; the limit of maxParticles
-            // passes stops it from cycling forever when all are dead.
-            while (checkedParticles < _maxParticles && (_age - particles[_lockIndex * 4].creationTime) >= particlesLife)
+            // Advances past expired particles from the oldest one, and stops when none is alive.
+            while (_aliveParticles > 0 && (_age - particles[_lockIndex * 4].creationTime) >= particlesLife)
             {
                 _lockIndex++;
                 if (_lockIndex >= _maxParticles) _lockIndex = 0;
-                checkedParticles++;
+                _aliveParticles--;
             }
         }
         /// <summary>

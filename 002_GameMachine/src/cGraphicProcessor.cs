@@ -540,13 +540,11 @@ namespace GameMachine {
         /// </summary>
         /// <param name="point"></param>
         public void cameraLookAt(Vector3 point) {
-            // The rotation angles are not changed here, so the next move or rotate call rebuilds
-            // the view from cameraRotation and drops this look-at.
-            _cameraView = Matrix.CreateLookAt(cameraPosition, point, cameraUp);
-            _cameraForward = _cameraView.Forward;
-            // View matrix rows describe the inverted camera basis, so these vectors can differ
-            // from the ones built in cameraUpdateView.
-            _cameraUp = cameraView.Up;
+            // Pitch and yaw that cameraUpdateView turns back into a forward along the direction.
+            Vector3 direction = Vector3.Normalize(point - cameraPosition);
+            cameraRotation.X = (float)Math.Asin(direction.Y);
+            cameraRotation.Y = (float)Math.Atan2(-direction.X, -direction.Z);
+            cameraUpdateView();
         }
 
 		public void cameraRotateView(float xRotation, float yRotation, bool relative) {
@@ -994,7 +992,7 @@ namespace GameMachine {
         /// </summary>
         public void drawDebugText() {
             foreach (cDeferredString s in debugStrings) {
-                this.drawText(s.text, s.position, Color.White);
+                this.drawText(s.text, s.position, s.color);
             }
         }
 
@@ -1147,14 +1145,8 @@ namespace GameMachine {
                 // Reset so the next frame needs a new mask creation.
                 postProcessingMaskExists = false;
             } else {
-                // Without a mask, helper 1 is drawn through technique 0 onto the base target.
-                setBaseRenderTarget();
-                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
-                postProcessEffect.CurrentTechnique = postProcessEffect.Techniques[0];
-                postProcessEffect.CurrentTechnique.Passes[0].Apply();
-                spriteBatch.Draw(helperRenderTarget1, Vector2.Zero, Microsoft.Xna.Framework.Color.White);
-                spriteBatch.End();
-
+                // Without a mask the edge detection does not take place: the base target keeps
+                // the image drawn this frame.
                 postProcessingMaskExists = false;
             }
         }

@@ -91,9 +91,9 @@ namespace GameMachine
 
             for (int i = 0; i < 4; i++)
             {
-                // Particles start at a fixed distance _emissionOffset from the centre, along their
-                // direction, and move along that same direction.
-                particles[_creationIndex * 4 + i].position = _position + _emitDirection * _emissionOffset;
+                // Particles start at a distance Offset from the centre, along their direction, and
+                // move along that same direction.
+                particles[_creationIndex * 4 + i].position = _position + _emitDirection * _offset;
                 particles[_creationIndex * 4 + i].velocity = _particlesVelocity * _emitDirection;
                 particles[_creationIndex * 4 + i].creationTime = _age;
                 particles[_creationIndex * 4 + i].color = _emitColor;

@@ -24,7 +24,7 @@ public class DrawingTests
             g.drawFramedRectangle(new Rectangle(100, 10, 40, 40), Color.Lime, 4, Color.Blue, 2, Color.Yellow);
             g.drawText("Hello", new Vector2(10, 100), Color.White);
             g.drawShadowedText(g.currentFont, "Hello", new Vector2(160, 100), 3, Color.White, Color.Red);
-            g.addDebugString("Debug", 10, 150, Color.White);
+            g.addDebugString("Debug", 10, 150, Color.Red);
             g.drawDebugText();
             g.spriteBatchEnd();
             g.spriteBatchEnd();
@@ -43,7 +43,8 @@ public class DrawingTests
             Assert.InRange(GameThread.Count(pixels, new Rectangle(10, 100, 60, 25), white), 30, 800);
             Assert.InRange(GameThread.Count(pixels, new Rectangle(160, 100, 70, 30), red), 10, 800);
             Assert.InRange(GameThread.Count(pixels, new Rectangle(160, 100, 70, 30), white), 30, 800);
-            Assert.InRange(GameThread.Count(pixels, new Rectangle(10, 150, 70, 25), white), 30, 800);
+            Assert.InRange(GameThread.Count(pixels, new Rectangle(10, 150, 70, 25), red), 30, 800);
+            Assert.Equal(0, GameThread.Count(pixels, new Rectangle(10, 150, 70, 25), white));
             Assert.Equal(0, GameThread.Count(pixels, new Rectangle(0, 195, 320, 30), c => c != Color.Black));
 
             g.clearDebugStrings();

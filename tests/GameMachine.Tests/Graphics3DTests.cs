@@ -75,6 +75,11 @@ public class Graphics3DTests
 
             g.cameraLookAt(new Vector3(5, 2, 3));
             assertMatrix(Matrix.CreateLookAt(new Vector3(0, 2, 3), new Vector3(5, 2, 3), Vector3.Up), g.cameraView);
+            Assert.Equal(1, g.cameraForward.X, 3);
+            g.cameraMoveForward(1);
+            assertMatrix(Matrix.CreateLookAt(new Vector3(1, 2, 3), new Vector3(5, 2, 3), Vector3.Up), g.cameraView);
+            g.cameraLookAt(new Vector3(1, 5, -1));
+            Assert.Equal(0, Vector3.Distance(new Vector3(0, 0.6f, -0.8f), g.cameraForward), 3);
 
             g.cameraChangeFieldOfView(60);
             assertMatrix(Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(60), aspect, 0.1f, 4000f), g.cameraProjection);

@@ -98,6 +98,9 @@ public class ParticleTests
             var lamp = emit(engine, new cLampEmitterInstance(at, 2, Vector3.Zero, 1, Color.Red, 1, 1, 10, 10), 1);
             near(at + new Vector3(2, 0, 0), slot(lamp, 0).position);
             near(new Vector3(1, 0, 0), slot(lamp, 0).velocity);
+            lamp.Offset = 5;
+            engine.update(tick);
+            Assert.Equal(5, (slot(lamp, 1).position - at).Length(), 3);
 
             var orbital = emit(engine, new cOrbitalEmitterInstance(at, Vector3.Zero, 3, Vector3.One, 2, Color.Red, 1, 1, 10, 10), 1);
             near(at + 3 * new Vector3((float)Math.Cos(0.2), (float)Math.Sin(0.2), (float)Math.Sin(0.2)), slot(orbital, 0).position);
@@ -115,9 +118,15 @@ public class ParticleTests
             for (int i = 0; i < 8; i++)
                 Assert.Equal(1, (slot(explosion, i).position - at).Length(), 3);
 
-            var halo = emit(engine, new cCubeSphereIntersectionHaloEmitterInstance(Vector3.Zero, new Vector3(0.3f, 0, 0), 1, 0.5f), 2);
-            near(new Vector3(0.5f, 0, 0), slot(halo, 0).position);
-            near(new Vector3(0.5f, (float)Math.Sqrt(1 - 0.04), 0), slot(halo, 1).position);
+            // The sphere cuts the cube's right face on a ring of radius sqrt(0.5² - 0.2²) around (0.5, 0, 0).
+            var halo = emit(engine, new cCubeSphereIntersectionHaloEmitterInstance(Vector3.Zero, new Vector3(0.3f, 0, 0), 1, 0.5f), 3);
+            for (int i = 0; i < 2; i++)
+            {
+                Vector3 onRing = slot(halo, i + 1).position - new Vector3(0.5f, 0, 0);
+                Assert.Equal(0, onRing.X, 3);
+                Assert.Equal(Math.Sqrt(0.25 - 0.04), onRing.Length(), 3);
+            }
+            Assert.True(Vector3.Distance(slot(halo, 1).position, slot(halo, 2).position) > 0.05f);
         });
     }
 
@@ -169,6 +178,22 @@ public class ParticleTests
             for (int i = 0; i < 6; i++)
                 engine.update(tick);
             Assert.False(reserved.Alive);
+        });
+    }
+
+    [Fact]
+    public void DeadParticlesLeaveTheRing()
+    {
+        GameThread.RunWithMachine((game, gm) =>
+        {
+            cParticlesEngine engine = engineWithDefinition(gm, game.GraphicsDevice);
+            var emitter = emit(engine, new cEmitterInstance(at, Vector3.Zero, Vector3.Up, 2, Color.Red, 1, 0.5f, 100, 10), 50);
+            Assert.InRange(emitter.AliveParticles, 5, 6);
+            Assert.Equal(emitter.AliveParticles, (emitter.CreationIndex - emitter.LockIndex + 100) % 100);
+            emitter.killEmitter();
+            for (int i = 0; i < 6; i++)
+                engine.update(tick);
+            Assert.Equal(0, emitter.AliveParticles);
         });
     }
 

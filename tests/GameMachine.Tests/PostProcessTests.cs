@@ -80,13 +80,15 @@ public class PostProcessTests
             Assert.True(at(masked, 159, 120).R < 40);
             Assert.Equal(Color.White, at(masked, 130, 120));
 
-            // Without a mask the edges are found over the whole of helper 1, which the masked pass
-            // left holding the scene with its unmasked edges.
+            // Without a mask the frame drawn is left as it is.
+            drawScene(g);
+            g.spriteBatchBegin();
+            g.drawColoredRectangle(new Rectangle(200, 20, 40, 10), Color.Lime);
+            g.spriteBatchEnd();
+            Color[] scene = GameThread.Pixels(g.graphicsDevice);
             g.applyEdgeDetectionPostProcess();
-            Color[] unmasked = GameThread.Pixels(g.graphicsDevice);
-            Assert.True(at(unmasked, 110, 100).R < 40);
-            Assert.True(at(unmasked, 100, 120).R < 40);
-            Assert.Equal(Color.White, at(unmasked, 130, 120));
+            Assert.Equal(scene, GameThread.Pixels(g.graphicsDevice));
+            Assert.Equal(Color.Lime, at(scene, 220, 25));
         });
     }
 }
