@@ -359,8 +359,7 @@ namespace GameMachine
             }
             else
             {
-                // With a slot already given, the sound restarts at the emitter's stored position;
-                // emitterPosition is not applied in this branch.
+                // With a slot already given, the sound restarts in that slot at emitterPosition.
                 cRegisteredSound sound = registeredSounds[slotIndex - 1];
                 if (sound != null
                     && !sound.blocked)
@@ -372,6 +371,7 @@ namespace GameMachine
                     // In this branch block replaces the flag outright, so passing false unblocks
                     // the slot.
                     sound.blocked = block;
+                    sound.emitter.Position = emitterPosition;
                     apply3D(cue, sound.emitter);
                     cue.Play();
 
@@ -441,6 +441,7 @@ namespace GameMachine
                     sound.cue = cue;
                     sound.alive = true;
                     sound.blocked = block;
+                    sound.emitter.Position = emitterPosition;
                     apply3D(cue, sound.emitter);
                     cue.Play();
 
@@ -601,7 +602,7 @@ namespace GameMachine
                 monsterSounds[slotIndex - 1].blocked = false;
                 if( stopPlayingSound )
                 {
-                    // Only marks the slot free; the cue itself is not stopped here.
+                    monsterSounds[slotIndex - 1].cue.Stop( AudioStopOptions.Immediate );
                     monsterSounds[slotIndex - 1].alive = false;
                     activeSounds--;
                     if( activeSounds < 0 )
@@ -663,6 +664,9 @@ namespace GameMachine
         /// </summary>
         public void fadeInNewMusic( Cue newMusic )
         {
+            // The outgoing cue of an earlier fade that still runs is stopped before it is replaced.
+            if (_fadingMusic != null)
+                _fadingMusic.Stop(AudioStopOptions.Immediate);
             if (_activeMusic != null && _activeMusic.IsPlaying)
                 _fadingMusic = _activeMusic;
             _activeMusic = newMusic;
@@ -692,10 +696,11 @@ namespace GameMachine
         }
 
         /// <summary>
-        /// Nulls the cue only when it was playing; a stopped cue is kept even with dispose set.
+        /// Ends a playing track list. Nulls the cue only when it was playing; a stopped cue is kept even with dispose set.
         /// </summary>
         public void stopMusic( bool dispose )
         {
+            trackListStop = true;
             if (_activeMusic != null && _activeMusic.IsPlaying)
             {
                 _activeMusic.Stop(AudioStopOptions.Immediate);
@@ -840,6 +845,9 @@ namespace GameMachine
             if (_fadingMusic != null)
                 _fadingMusic.Stop(AudioStopOptions.Immediate);
             trackListStop = true;
+            // The fade ends with its cue, as update ends a completed one.
+            volumeFadeMusic = 100;
+            fading = false;
             updateEngine();
         }
 

@@ -418,9 +418,8 @@ namespace GameMachine
                 }
             }
 
-            // Without allowOverwrite this always returns null, even when the file does not exist
-            // yet.
-            if (allowOverwrite)
+            // A new file is created; an existing one without allowOverwrite gives null.
+            if (!container.FileExists(filename))
             {
                 return container.CreateFile(filename);
             }

@@ -20,7 +20,7 @@ namespace GameMachine
         protected Rectangle barDrawSection;
 
         protected int _value;
-        public int value
+        public virtual int value
         {
             get { return _value; }
             set

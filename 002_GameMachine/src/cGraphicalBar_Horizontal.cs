@@ -14,7 +14,7 @@ namespace GameMachine
     /// </summary>
     public class cGraphicalBar_Horizontal : cGraphicalBar
     {
-        public int value
+        public override int value
         {
             set
             {

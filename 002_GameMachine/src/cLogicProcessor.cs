@@ -10,7 +10,7 @@ namespace GameMachine
         private cGameROM gameROM;
         private Game gameClass;
         private bool exiting;
-        private List<cGamePhase> backupState;
+        private List<cGamePhase> backupState, backupVisible;
 
         // phase switch stuff
         private cGamePhase phaseSwitch_endingPhase;
@@ -206,10 +206,9 @@ namespace GameMachine
 
         public void suspendAllGamePhases()
         {
-            // This stores the same list reference, not a copy, so restoreBackedUpState writes each
-            // element back onto itself, and the visibility and enabled flags cleared here are not
-            // brought back.
-            backupState = gameROM.gamePhases;
+            // Keeps which phases were enabled and which were visible, for restoreBackedUpState.
+            backupState = gameROM.gamePhases.FindAll(p => p.Enabled);
+            backupVisible = gameROM.gamePhases.FindAll(p => p.Visible);
             foreach (cGamePhase phase in gameROM.gamePhases)
             {
                 phase.Visible = false;
@@ -221,10 +220,10 @@ namespace GameMachine
         {
             if (backupState != null)
             {
-                for (int i = 0; i < gameROM.gamePhases.Count; i++)
-                {
-                    gameROM.gamePhases[i] = backupState[i];
-                }
+                foreach (cGamePhase phase in backupState)
+                    phase.Enabled = true;
+                foreach (cGamePhase phase in backupVisible)
+                    phase.Visible = true;
                 backupState = null;
             }
         }

@@ -108,14 +108,13 @@ namespace GameMachine
             // items added earlier keep their links.
             for (int i = componentsCount; i < components.Count; i++)
             {
-                // A single string makes i the first and last at once; the first branch then reads
-                // components[i + 1], which is past the end of the list.
+                // A single string makes i the first and last at once, so it is linked to itself.
                 if (i == componentsCount || i == components.Count - 1)
                 {
                     if (i == componentsCount)
                     {
                         ((cMenuItem_BasicText)components[i]).setLinks(
-                            components[components.Count - 1], components[i + 1]);
+                            components[components.Count - 1], components[i == components.Count - 1 ? componentsCount : i + 1]);
                     }
                     else
                     {

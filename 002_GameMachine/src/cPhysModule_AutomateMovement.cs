@@ -45,11 +45,12 @@ namespace GameMachine
             {
                 return;
             }
-            // we want a single point
+            // we want a single point, with no rotation left from an earlier goToAndRotate
             if (!queueingPoints)
             {
                 currentPoint = 0;
                 pointCount = 1;
+                needRotation = false;
             }
             
             previousTarget = destinationPoint;

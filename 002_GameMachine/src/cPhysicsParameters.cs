@@ -99,10 +99,11 @@ namespace GameMachine
         }
 
         /// <summary>
-        /// Sets the saved bits back, but any bits set since then stay set.
+        /// Sets exactly the saved bits back; bits set since then are cleared.
         /// </summary>
         public void restoreSavedServices()
         {
+            unRequestService(255);
             requestService(requestedServiceMemory);
             serviceMemoryFull = false;
         }

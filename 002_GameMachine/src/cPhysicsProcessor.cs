@@ -350,8 +350,8 @@ namespace GameMachine
         }
 
         /// <summary>
-        /// Only actors nearer than maxDistance to referencePoint are simulated. This overload does
-        /// not check sleeping.
+        /// Only actors nearer than maxDistance to referencePoint are simulated; sleeping ones are
+        /// skipped.
         /// </summary>
         public void applyPhysics(GameTime gameTime, Vector3 referencePoint, float maxDistance)
         {
@@ -359,7 +359,7 @@ namespace GameMachine
             {
                 if (physicsActors[i].alive)
                 {
-                    if ((physicsActors[i].position - referencePoint).Length() < maxDistance)
+                    if (!physicsActors[i].sleeping && (physicsActors[i].position - referencePoint).Length() < maxDistance)
                     {
                         applyPhysicSingle(physicsActors[i], gameTime.ElapsedGameTime); 
                         continue;

@@ -50,6 +50,11 @@ public class AudioTests
         return (Cue)field(((IList)field(audio, slots))[index], "cue");
     }
 
+    static Vector3 emitterAt(cAudioProcessor audio, int index)
+    {
+        return ((AudioEmitter)field(((IList)field(audio, "registeredSounds"))[index], "emitter")).Position;
+    }
+
     static int slotCount(cAudioProcessor audio, string slots)
     {
         return ((IList)field(audio, slots)).Count;
@@ -137,11 +142,14 @@ public class AudioTests
         byte slot = 0;
         audio.playTrackedSound(0, "boom", ref slot, false, position);
         Assert.Equal(3, slot);
-        audio.playTrackedSound(0, "beep", ref slot, true, position);
+        audio.playTrackedSound(0, "beep", ref slot, true, Vector3.Up);
         Assert.Equal("beep", cueOf(audio, "registeredSounds", 2).Name);
+        Assert.Equal(Vector3.Up, emitterAt(audio, 2));
+        audio.playTrackedSound(0, "boom", ref third, false, Vector3.Right);
+        Assert.Equal(Vector3.Right, emitterAt(audio, 0));
         audio.playSound(0, "boom", position);
         Assert.Equal(4, slotCount(audio, "registeredSounds"));
-        Assert.Equal(3, activeSounds(audio));
+        Assert.Equal(4, activeSounds(audio));
 
         audio.playPlayerSound(0, "boom", 1, true, false);
         Assert.Equal(2, slotCount(audio, "playerSounds"));
@@ -164,8 +172,9 @@ public class AudioTests
         audio.updateListenerData(Vector3.Zero, Vector3.Forward, Vector3.Up, Vector3.Zero);
         Assert.Equal(5, cueOf(audio, "monsterSounds", 0).GetVariable("Distance"), 3);
         audio.releaseMonsterSoundBlock(0, true);
+        Cue released = cueOf(audio, "monsterSounds", 0);
         audio.releaseMonsterSoundBlock(1, true);
-        Assert.True(cueOf(audio, "monsterSounds", 0).IsPlaying);
+        Assert.True(released.IsStopped);
         audio.playMonsterSound(0, "beep", ref monster, false, position, Vector3.Forward);
         Assert.Equal("beep", cueOf(audio, "monsterSounds", 0).Name);
 
@@ -205,11 +214,20 @@ public class AudioTests
 
         audio.playMusic(0, "musicB", true, 10);
         Assert.Equal(0, volume(audio.ActiveMusic));
+        audio.playMusic(0, "jingle", true);
+        Assert.True(c.IsStopped);
         audio.stopMusic(false);
         Assert.True(audio.ActiveMusic.IsStopped);
         audio.playMusic(0, "musicA", false);
         audio.stopMusic(true);
         Assert.Null(audio.ActiveMusic);
+
+        audio.playMusic(0, "musicB", true);
+        audio.stopAllMusic();
+        Assert.False(audio.fading);
+        audio.playMusic(0, "musicA", false, 100);
+        audio.update(half);
+        Assert.Equal(100, volume(audio.ActiveMusic));
     }
 
     [Fact]
@@ -235,6 +253,14 @@ public class AudioTests
         for (int i = 0; i < 8; i++)
             audio.update(half);
         Assert.Same(again, audio.ActiveMusic);
+
+        audio.playTrackList();
+        Cue stopped = audio.ActiveMusic;
+        audio.stopMusic(false);
+        for (int i = 0; i < 8; i++)
+            audio.update(half);
+        Assert.Same(stopped, audio.ActiveMusic);
+        Assert.True(stopped.IsStopped);
     }
 
     [Fact]

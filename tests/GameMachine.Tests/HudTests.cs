@@ -31,9 +31,10 @@ public class HudTests
             Assert.Equal(Color.Lime, at(full, 15, 20));
             Assert.Equal(Color.Red, at(full, 15, 10));
             Assert.Equal(Color.Orange, at(full, 290, 155));
+            Assert.Equal(Color.Black, at(full, 200, 100));
 
             bar.value = 30;
-            across.value = 30;
+            ((cGraphicalBar)across).value = 30;
             Color[] quarter = GameThread.Drawn(g, () => { bar.draw(g); across.draw(g); });
             Assert.Equal(Color.Lime, at(quarter, 15, 100));
             Assert.Equal(Color.Black, at(quarter, 15, 80));

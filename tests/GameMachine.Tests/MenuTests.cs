@@ -130,6 +130,14 @@ public class MenuTests
             Assert.Null(menu.getFirstElementOfType(cMenuItem.MenuItemClass.yesNo, 1));
             Assert.Equal((int)font.MeasureString("a").Y * 3, menu.getEffectiveHeight());
 
+            var lone = new cMenu(new Rectangle(0, 0, 320, 200), font, Color.White, Color.Yellow, cMenu.SelectedMenuItemEffect.none);
+            lone.buildSimpleMenu(0, new[] { "Continue" }, new[] { RT.normal }, new[] { "go" });
+            lone.applyInput(cMenu.MenuInput.down);
+            lone.applyInput(cMenu.MenuInput.up);
+            lone.applyInput(cMenu.MenuInput.enter);
+            Assert.Equal("Continue", lone.selectedItem.menuEntry);
+            Assert.Equal("go", lone.returnMessage);
+
             menu.changeDepth(7, false);
             Assert.Equal(-1, menu.selectedItem.depth);
             menu.changeDepth(1, false);

@@ -75,6 +75,8 @@ public class PhaseTests
             Assert.All(rom.gamePhases, p => Assert.False(p.Enabled || p.Visible));
             logic.restoreBackedUpState();
             Assert.Same(play, rom.gamePhases[1]);
+            Assert.True(play.Enabled && play.Visible);
+            Assert.False(rom.gamePhases[0].Enabled || rom.gamePhases[0].Visible);
 
             var shouldExit = typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance);
             logic.exitGame();

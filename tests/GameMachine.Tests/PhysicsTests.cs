@@ -26,6 +26,11 @@ public class PhysicsTests
         Assert.Equal(0, actor.position.Y);
         Assert.Equal(0, actor.linearVelocity.Y);
         Assert.True(actor.basicGravityModule.impactSpeed > 0);
+
+        actor.requestServiceExclusive(cPhysicsProcessor.SC_InvertedGravityCalculation);
+        Assert.Equal(cPhysicsProcessor.SC_InvertedGravityCalculation, actor.requestedServices);
+        actor.restoreSavedServices();
+        Assert.Equal(cPhysicsProcessor.SC_BasicGravityCalculation, actor.requestedServices);
     }
 
     [Fact]
@@ -84,6 +89,11 @@ public class PhysicsTests
         Assert.True(module.notifyReach[1]);
         Assert.False(module.go);
         Assert.Equal(0, module.currentPoint);
+
+        actor.rotation = Vector3.Zero;
+        module.goTo(Vector3.Zero, 5);
+        physics.applyPhysics(tenthOfSecond);
+        Assert.Equal(Vector3.Zero, actor.rotation);
     }
 
     [Fact]
@@ -128,5 +138,7 @@ public class PhysicsTests
         physics.applyPhysics(tenthOfSecond);
         Assert.Equal(1, near.position.Y, 3);
         Assert.Equal(1, far.position.Y, 3);
+        physics.applyPhysics(tenthOfSecond, Vector3.Zero, 10);
+        Assert.Equal(1, near.position.Y, 3);
     }
 }

@@ -24,9 +24,7 @@ public class SavingTests
             var container = cContentProcessor.getStorageContainer("save");
             Assert.True(Directory.Exists(Path.Combine(dataHome, "GameMachine", "save")));
             Assert.Null(cContentProcessor.openFile_Read("slot.dat", container));
-            Assert.Null(cContentProcessor.openFile_Write("slot.dat", container, false));
-
-            using (var writer = new StreamWriter(cContentProcessor.openFile_Write("slot.dat", container, true)))
+            using (var writer = new StreamWriter(cContentProcessor.openFile_Write("slot.dat", container, false)))
                 writer.Write("level 3");
             Assert.Null(cContentProcessor.openFile_Write("slot.dat", container, false));
             using (var writer = new StreamWriter(cContentProcessor.openFile_Write("slot.dat", container, true)))
