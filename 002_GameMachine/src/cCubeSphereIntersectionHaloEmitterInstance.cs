@@ -61,8 +61,6 @@ namespace GameMachine
                     }
                     if (newParticlesCount > 0)
                     {
-                        this.addParticles();
-
                         //define brushs
                         topBrush = Vector3.Zero;
                         bottomBrush = Vector3.Zero;
@@ -104,6 +102,8 @@ namespace GameMachine
                         bottomLimit = spherePosition.Y - (cubePosition.Y - cubeEdgeLength * 0.5f);
                         rightLimit = cubePosition.X + cubeEdgeLength * 0.5f - spherePosition.X;
                         leftLimit = spherePosition.X - (cubePosition.X - cubeEdgeLength * 0.5f);
+
+                        this.addParticles();
                     }
                     creationTimer -= (float)gameTime.ElapsedGameTime.TotalSeconds;
                 }

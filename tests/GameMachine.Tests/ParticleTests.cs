@@ -120,9 +120,9 @@ public class ParticleTests
 
             // The sphere cuts the cube's right face on a ring of radius sqrt(0.5² - 0.2²) around (0.5, 0, 0).
             var halo = emit(engine, new cCubeSphereIntersectionHaloEmitterInstance(Vector3.Zero, new Vector3(0.3f, 0, 0), 1, 0.5f), 3);
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < 3; i++)
             {
-                Vector3 onRing = slot(halo, i + 1).position - new Vector3(0.5f, 0, 0);
+                Vector3 onRing = slot(halo, i).position - new Vector3(0.5f, 0, 0);
                 Assert.Equal(0, onRing.X, 3);
                 Assert.Equal(Math.Sqrt(0.25 - 0.04), onRing.Length(), 3);
             }
