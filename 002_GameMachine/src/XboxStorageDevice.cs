@@ -27,11 +27,12 @@ namespace GameMachine
             get { return beginFailed; }
         }
         /// <summary>
-        /// Marks a selection in progress before the call so a failure can reset it; only one
-        /// pending selector result is kept.
+        /// Marks a selection in progress before the call; a failure puts back the state of the
+        /// earlier selection, which is still pending. Only one pending selector result is kept.
         /// </summary>
         public static bool startOpenDevice(PlayerIndex playerIndex)
         {
+            bool earlierSelectionOpened = processOpened;
             processOpened = true;
             try
             {
@@ -42,7 +43,7 @@ namespace GameMachine
             catch (Exception)
             {
                 beginFailed = true;
-                processOpened = false;
+                processOpened = earlierSelectionOpened;
                 return false;
             }
         }

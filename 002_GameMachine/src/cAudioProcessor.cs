@@ -736,21 +736,25 @@ namespace GameMachine
             for( int i = 0; i < registeredSounds.Count; i++ )
             {
                 // Every cue in the registered and monster lists must be non-null here.
-                if( !registeredSounds[i].cue.IsPlaying )
+                if( !registeredSounds[i].cue.IsPlaying && registeredSounds[i].alive )
+                {
                     registeredSounds[i].alive = false;
-                // Decrements for every slot, whether or not it stopped, and is clamped at zero.
-                activeSounds--;
-                if( activeSounds < 0 )
-                    activeSounds = 0;
+                    // Decrements once for each sound that has stopped, and is clamped at zero.
+                    activeSounds--;
+                    if( activeSounds < 0 )
+                        activeSounds = 0;
+                }
             }
             
             for( int i = 0; i < monsterSounds.Count; i++ )
             {
-                if( !monsterSounds[i].cue.IsPlaying )
+                if( !monsterSounds[i].cue.IsPlaying && monsterSounds[i].alive )
+                {
                     monsterSounds[i].alive = false;
-                activeSounds--;
-                if( activeSounds < 0 )
-                    activeSounds = 0;
+                    activeSounds--;
+                    if( activeSounds < 0 )
+                        activeSounds = 0;
+                }
             }
 
 
@@ -772,10 +776,12 @@ namespace GameMachine
                     // the other.
                     _activeMusic.SetVariable(CueParameters.ManualVolume, Math.Min(volumeFadeMusic, volumeGameMusic));
                     volumeFadeMusic += FADING_SPEED * (float)gameTime.ElapsedGameTime.TotalSeconds;
-                    // Once the fade is complete, the outgoing cue stops and the fade ends.
+                    // Once the fade is complete, the outgoing cue stops, the new one plays at the
+                    // full fade volume and the fade ends.
                     if (volumeFadeMusic > 100)
                     {
                         volumeFadeMusic = 100;
+                        _activeMusic.SetVariable(CueParameters.ManualVolume, Math.Min(volumeFadeMusic, volumeGameMusic));
                         if (_fadingMusic != null)
                             _fadingMusic.Stop(AudioStopOptions.Immediate);
                         fading = false;
@@ -826,8 +832,10 @@ namespace GameMachine
         public void playOutcomeMusic( int musicBankIndex, string cueID )
         {
             updateEngine();
-            _activeMusic.Stop( AudioStopOptions.Immediate );
-            _combatMusic.Pause();
+            if (_activeMusic != null)
+                _activeMusic.Stop( AudioStopOptions.Immediate );
+            if (_combatMusic != null)
+                _combatMusic.Pause();
             _activeMusic = soundBanks[musicBankIndex].GetCue( cueID );
             _activeMusic.Play();
         }

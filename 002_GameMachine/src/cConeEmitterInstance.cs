@@ -90,9 +90,8 @@ namespace GameMachine
             for (int j = 0; j < 4; j++)
             {
                 particles[_creationIndex * 4 + j].position = _position;
-                // The emitter velocity is not added here, even though the comments above describe
-                // it that way.
-                particles[_creationIndex * 4 + j].velocity = _particlesVelocity * branchDirection;
+                // The emitter velocity is added to the particle's own.
+                particles[_creationIndex * 4 + j].velocity = _particlesVelocity * branchDirection + _velocity;
                 particles[_creationIndex * 4 + j].creationTime = this._age;
                 particles[_creationIndex * 4 + j].color = _emitColor;
             }

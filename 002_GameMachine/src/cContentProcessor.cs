@@ -65,13 +65,14 @@ namespace GameMachine
         #region adder functions
 
         /// <summary>
-        /// Unlike the other loaders, this has no try/catch, so a failed Load leaves a blank element
-        /// with a null font in the list and then throws.
+        /// Unlike the other loaders, this has no try/catch, so a failed Load throws; the font is
+        /// loaded before its element is added, so no blank element is left in the list.
         /// </summary>
         public void addFont(string contentTreePath, string fontName)
         {
+            SpriteFont font = _contentManager.Load<SpriteFont>(contentTreePath);
             fontArray.Add(new cFontArrayElement());
-            fontArray.Last().font = _contentManager.Load<SpriteFont>(contentTreePath);
+            fontArray.Last().font = font;
             fontArray.Last().nameID = fontName;
         }
 
@@ -276,13 +277,13 @@ namespace GameMachine
             if (tempEngine != null)
             {
                 bool found = false;
-                // Only the first bank with a matching name is removed. The SoundBank itself is
-                // only dropped from the list, not disposed here.
+                // Only the first bank with a matching name is removed, and disposed.
                 for (int i = 0; i < tempEngine.soundBankElements.Count && !found; i++)
                 {
                     if (tempEngine.soundBankElements[i].nameID == soundBankID)
                     {
                         found = true;
+                        tempEngine.soundBankElements[i].soundBank.Dispose();
                         tempEngine.soundBankElements.RemoveAt(i);
                     }
                 }
@@ -307,6 +308,7 @@ namespace GameMachine
                     tempSoundBank.waveBank = new WaveBank(tempEngine.audioEngine, waveBankPath);
                 }
                 tempSoundBank.nameID = waveBankID;
+                tempSoundBank.streaming = streaming;
                 tempEngine.waveBankElements.Add(tempSoundBank);
             }
         }
@@ -323,6 +325,8 @@ namespace GameMachine
                     if (tempEngine.waveBankElements[i].nameID == waveBankID)
                     {
                         found = true;
+                        if (!tempEngine.waveBankElements[i].streaming)
+                            tempEngine.waveBankElements[i].waveBank.Dispose();
                         tempEngine.waveBankElements.RemoveAt(i);
                     }
                 }
@@ -430,18 +434,29 @@ namespace GameMachine
         #endregion
 
         /// <summary>
-        /// Only textures are disposed. The other lists just drop their references, and the assets
-        /// stay cached in the ContentManager until it is unloaded. A null texture entry would make
-        /// the loop throw.
+        /// Textures are disposed and dropped from the ContentManager's cache, so a later load of
+        /// the same path reads them anew; audio engines and their banks are disposed. The other
+        /// lists just drop their references, and the assets stay cached in the ContentManager
+        /// until it is unloaded. A null texture entry would make the loop throw.
         /// </summary>
         public void unloadAll()
         {
             fontArray.Clear();
+            foreach (cAudioEngineArrayElement element in _audioEnginesArray)
+            {
+                element.soundBankElements.ForEach(bank => bank.soundBank.Dispose());
+                element.waveBankElements.FindAll(bank => !bank.streaming).ForEach(bank => bank.waveBank.Dispose());
+                element.audioEngine.Dispose();
+            }
             _audioEnginesArray.Clear();
             effectArray.Clear();
             modelArray.Clear();
             foreach (cTextureArrayElement element in textureArray)
+            {
                 element.texture.Dispose();
+                // The cache is keyed by the asset name with '/' separators.
+                _contentManager.UnloadAsset(element.texture.Name.Replace('\\', '/'));
+            }
             textureArray.Clear();
         }
     }
@@ -487,6 +502,11 @@ namespace GameMachine
     {
         public WaveBank waveBank;
         public string nameID;
+        /// <summary>
+        /// A streaming bank holds no loaded sounds to release, and MonoGame's Dispose throws on
+        /// it, so only banks loaded whole are disposed.
+        /// </summary>
+        public bool streaming;
     }
 
     /// <summary>

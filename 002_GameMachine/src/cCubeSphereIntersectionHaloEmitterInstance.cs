@@ -50,7 +50,8 @@ namespace GameMachine
         {
             _age += (float)gameTime.ElapsedGameTime.TotalSeconds;
             removeDeadParticles();
-                if (_active)
+                // Only a live emitter that is not hidden moves and fires particles.
+                if (_active && _alive && !_hidden)
                 {
 
                     _position += _velocity * (float)gameTime.ElapsedGameTime.TotalSeconds;                   

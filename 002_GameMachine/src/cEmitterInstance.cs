@@ -273,7 +273,8 @@ namespace GameMachine
             // measured against it.
             _age += (float)gameTime.ElapsedGameTime.TotalSeconds;
             removeDeadParticles();
-            if (_active)
+            // Only a live emitter that is not hidden moves and fires particles.
+            if (_active && _alive && !_hidden)
             {
                 _position += _velocity * (float)gameTime.ElapsedGameTime.TotalSeconds;
 
@@ -328,6 +329,8 @@ namespace GameMachine
                 newParticlesCount--;
                 _aliveParticles++;
             }
+            // A burst larger than the ring rewrote every slot, so the whole ring is uploaded.
+            tmpNewParticlesCount = Math.Min(tmpNewParticlesCount, _maxParticles);
             //Sets the added VB data, checking if we're wrapping around VB boundaries
             if (tmpCreationIndex + tmpNewParticlesCount <= _maxParticles)
             {
@@ -359,7 +362,7 @@ namespace GameMachine
             for (int j = 0; j < 4; j++)
             {
                 particles[_creationIndex * 4 + j].position = _position;
-                particles[_creationIndex * 4 + j].velocity = _particlesVelocity * _emitDirection;
+                particles[_creationIndex * 4 + j].velocity = _particlesVelocity * _emitDirection + _velocity;
                 particles[_creationIndex * 4 + j].creationTime = this._age;
                 particles[_creationIndex * 4 + j].color = _emitColor;
             }

@@ -864,14 +864,17 @@ namespace GameMachine {
                 spriteBatch.Draw(temp1, rect, Microsoft.Xna.Framework.Color.White);
             }
             spriteBatch.End();
+            // The horizontal strip is not needed once it is tiled down the texture.
+            temp1.Dispose();
 
             // Drawing returns to the base target here, not to the target that was set before the
             // call.
             setBaseRenderTarget();
             Texture2D returnTexture = new Texture2D(graphicsDevice, textureWidth, textureHeight);
 
-            // The returned texture is the render target itself; a render target's contents may be
-            // lost when the device is lost or reset.
+            // The returned texture is the render target itself, and the texture made above is
+            // released; a render target's contents may be lost when the device is lost or reset.
+            returnTexture.Dispose();
             returnTexture = tempTexture;
 
             return returnTexture;
@@ -1041,9 +1044,9 @@ namespace GameMachine {
                 for (int i = 0; i < model.Meshes[j].MeshParts.Count; i++) {
                     this.graphicsDevice.Indices = model.Meshes[j].MeshParts[i].IndexBuffer;
                     this.graphicsDevice.SetVertexBuffer(model.Meshes[j].MeshParts[i].VertexBuffer);
-                    // Base vertex 0 with min index 0 assumes each part's index buffer refers to
-                    // its own vertex buffer from the start.
-                    this.graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0,
+                    // The part's vertex offset is the base vertex, so parts that share one vertex
+                    // buffer index their own vertices.
+                    this.graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, model.Meshes[j].MeshParts[i].VertexOffset, 0,
                         model.Meshes[j].MeshParts[i].NumVertices, model.Meshes[j].MeshParts[i].StartIndex,
                         model.Meshes[j].MeshParts[i].PrimitiveCount);
                 }

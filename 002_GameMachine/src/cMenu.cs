@@ -502,10 +502,13 @@ namespace GameMachine
         /// </summary>
         public Texture2D createTexture(cGraphicProcessor gProcessor, Color backgroundColor, int width, int height)
         {
-            // The render target is reused and only rebuilt when the size changes. The same object
-            // is returned each time, so a later call draws over an earlier result.
+            // The render target is reused and only rebuilt, the old one disposed, when the size
+            // changes. The same object is returned each time, so a later call draws over an
+            // earlier result.
             if (textureCreator == null || textureCreator.Width != width || textureCreator.Height != height)
             {
+                if (textureCreator != null)
+                    textureCreator.Dispose();
                 textureCreator = new RenderTarget2D(gProcessor.graphicsDevice, width, height);
             }
             gProcessor.graphicsDevice.SetRenderTarget(textureCreator);

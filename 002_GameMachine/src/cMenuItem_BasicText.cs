@@ -30,7 +30,8 @@ namespace GameMachine
         {
             if (this.returnType == ReturnType.normal)
                 menuRef.returnMessage = this.returnMessage;
-            else
+            // A non-selectable item does nothing on enter.
+            else if (this.returnType == ReturnType.menuDepth)
             {
                 // The return message must parse as a 16-bit integer, or Convert.ToInt16 throws
                 // FormatException or OverflowException.

@@ -112,9 +112,9 @@ namespace GameMachine
                             gProcessor.graphicsDevice.Textures[0] = ((BasicEffect)renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].Effect).Texture;
                             gProcessor.graphicsDevice.Indices = renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].IndexBuffer;
                             gProcessor.graphicsDevice.SetVertexBuffer(renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].VertexBuffer);
-                            // The vertex offset is 0, so the whole vertex buffer is bound and
-                            // StartIndex selects the part's triangles.
-                            gProcessor.graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].NumVertices, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].StartIndex, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].PrimitiveCount);
+                            // The whole vertex buffer is bound: the part's vertex offset is the
+                            // base vertex and StartIndex selects its triangles.
+                            gProcessor.graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].VertexOffset, 0, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].NumVertices, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].StartIndex, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].PrimitiveCount);
                         }
                     }
                 }
@@ -141,7 +141,7 @@ namespace GameMachine
                         gProcessor.graphicsDevice.Textures[0] = ((BasicEffect)renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].Effect).Texture;
                         gProcessor.graphicsDevice.Indices = renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].IndexBuffer;
                         gProcessor.graphicsDevice.SetVertexBuffer(renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].VertexBuffer);
-                        gProcessor.graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].NumVertices, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].StartIndex, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].PrimitiveCount);
+                        gProcessor.graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].VertexOffset, 0, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].NumVertices, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].StartIndex, renderModel.model.Meshes[iMesh].MeshParts[iMeshPart].PrimitiveCount);
                     }
                 }                                             
             }                        

@@ -221,11 +221,12 @@ namespace GameMachine
                                 else
                                 {
                                     // Draw only the tail up to the end of the buffer here; the
-                                    // wrapped part follows from slot 0.
-                                    particlesToDraw -= leftover;
+                                    // wrapped part follows from slot 0. particlesToDraw is kept
+                                    // whole for the next pass.
+                                    int tailToDraw = particlesToDraw - leftover;
                                     graphicsProcessor.graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList,
-                                                               0, e.LockIndex * 4, particlesToDraw * 4,
-                                                               e.LockIndex * 6, particlesToDraw * 2);
+                                                               0, e.LockIndex * 4, tailToDraw * 4,
+                                                               e.LockIndex * 6, tailToDraw * 2);
                                     graphicsProcessor.graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList,
                                                                0, 0, leftover * 4, 0, leftover * 2);
                                 }

@@ -48,7 +48,7 @@ namespace GameMachine
         }
 
         /// <summary>
-        /// Adds a sample only after a start. The duration pairs it with the latest start, so nested
+        /// Adds one sample for each start. The duration pairs it with the latest start, so nested
         /// starts are not matched to their own stops.
         /// </summary>
         public void stop()
@@ -58,10 +58,10 @@ namespace GameMachine
                 long tmpTime;
                 QueryPerformanceCounter(out tmpTime);
                 stopTime.Add(tmpTime);
-                // Stored in raw performance counter ticks. Readers divide by 1000 to show
-                // milliseconds.
+                // Stored in microseconds. Readers divide by 1000 to show milliseconds.
                 duration.Add(stopTime[stopTime.Count - 1] - startTime[startTime.Count - 1]);
                 colors.Add(currentColor);
+                running = false;
             }
         }
 

@@ -64,7 +64,7 @@ namespace GameMachine
             for (int j = 0; j < 4; j++)
             {
                 particles[_creationIndex * 4 + j].position = _position;
-                particles[_creationIndex * 4 + j].velocity = _particlesVelocity * _emitDirection;
+                particles[_creationIndex * 4 + j].velocity = _particlesVelocity * _emitDirection + _velocity;
                 particles[_creationIndex * 4 + j].creationTime = this._age;
                 // Every quad gets a random colour and emissionColor is ignored; Next(255) gives 0
                 // to 254.

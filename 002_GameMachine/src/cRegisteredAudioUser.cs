@@ -21,20 +21,19 @@ namespace GameMachine
         private AudioEmitter _userEmitter; // AudioEmitter for 3D sound position
 
         /// <summary>
-        /// These public fields are separate from the private ones and are never assigned here, so
-        /// they stay at their default values.
+        /// These public properties read and write the private fields.
         /// </summary>
-        public object UserReference;
+        public object UserReference { get { return _userReference; } set { _userReference = value; } }
 
-        public List<cRegisteredSound> RegisteredCues;
+        public List<cRegisteredSound> RegisteredCues { get { return _registeredCues; } set { _registeredCues = value; } }
 
-        public Dictionary<string, int> CuesRegister;
+        public Dictionary<string, int> CuesRegister { get { return _cuesRegister; } set { _cuesRegister = value; } }
 
-        public bool Registered;
+        public bool Registered { get { return _registered; } set { _registered = value; } }
 
-        public bool Audio3DRegistered;
+        public bool Audio3DRegistered { get { return _audio3DRegistered; } set { _audio3DRegistered = value; } }
 
-        public AudioEmitter UserEmitter;
+        public AudioEmitter UserEmitter { get { return _userEmitter; } set { _userEmitter = value; } }
 
         public cRegisteredAudioUser(object userReference, bool register)
         {

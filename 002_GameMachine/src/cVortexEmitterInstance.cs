@@ -60,7 +60,7 @@ namespace GameMachine
             for (int j = 0; j < 4; j++)
             {
                 particles[_creationIndex * 4 + j].position = _position;
-                particles[_creationIndex * 4 + j].velocity = _particlesVelocity * branchDirection;
+                particles[_creationIndex * 4 + j].velocity = _particlesVelocity * branchDirection + _velocity;
                 particles[_creationIndex * 4 + j].creationTime = this._age;
                 particles[_creationIndex * 4 + j].color = _emitColor;
             }

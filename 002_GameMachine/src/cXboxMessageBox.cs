@@ -41,12 +41,13 @@ namespace GameMachine
         }
 
         /// <summary>
-        /// Returns null if the guide call throws, and the failed flag is set. getResult then
-        /// returns the caller's failure value.
+        /// Returns null if the guide call throws, and the failed flag is set until the next show.
+        /// getResult then returns the caller's failure value.
         /// </summary>
         public IAsyncResult show()
         {
             IAsyncResult result=null;
+            failed = false;
             try
             {
                 // Starts the message box asynchronously with button 0 focused. The result must

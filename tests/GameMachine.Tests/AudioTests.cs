@@ -130,6 +130,8 @@ public class AudioTests
         Assert.Equal(new[] { 1, 2 }, new[] { first, second });
         Assert.Equal(2, activeSounds(audio));
         Assert.True(cueOf(audio, "registeredSounds", 0).IsPlaying);
+        audio.update(half);
+        Assert.Equal(2, activeSounds(audio));
         waitUntil(audio, () => cueOf(audio, "registeredSounds", 1).IsStopped);
         audio.update(half);
         Assert.Equal(0, activeSounds(audio));
@@ -184,6 +186,14 @@ public class AudioTests
         audio.clear();
         Assert.Equal(0, slotCount(audio, "registeredSounds") + slotCount(audio, "monsterSounds") + slotCount(audio, "playerSounds"));
         audio.update(half);
+
+        // An audio user's public state is the state it keeps.
+        Type userType = typeof(cAudioProcessor).Assembly.GetType("GameMachine.cRegisteredAudioUser");
+        object user = Activator.CreateInstance(userType, audio, true);
+        userType.GetMethod("set3DAudio").Invoke(user, new object[] { position, Vector3.Forward, Vector3.Up, Vector3.Zero });
+        Assert.True((bool)userType.GetProperty("Registered").GetValue(user));
+        Assert.True((bool)userType.GetProperty("Audio3DRegistered").GetValue(user));
+        Assert.Equal(position, ((AudioEmitter)userType.GetProperty("UserEmitter").GetValue(user)).Position);
     }
 
     [Fact]
@@ -209,6 +219,7 @@ public class AudioTests
         Assert.Equal(37.5f, volume(c));
         audio.update(half);
         Assert.False(audio.fading);
+        Assert.Equal(100, volume(c));
         Assert.True(b.IsStopped);
         Assert.True(c.IsPlaying);
 
@@ -267,6 +278,8 @@ public class AudioTests
     public void CombatMusicFadesInAndOutThenTheOutcomePlays()
     {
         cAudioProcessor audio = linked();
+        audio.playOutcomeMusic(0, "beep");
+        Assert.True(audio.ActiveMusic.IsPlaying);
         audio.playMusic(0, "musicA", false);
         Cue game = audio.ActiveMusic;
         audio.addCombatMusic(0, "musicB");

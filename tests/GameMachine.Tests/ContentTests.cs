@@ -19,6 +19,8 @@ public class ContentTests
             Assert.Null(content.getFontByIndex(2));
             Assert.Null(content.getFontById("title"));
             Assert.Throws<ContentLoadException>(() => content.addFont("missingFont", "missing"));
+            content.addFont("defaultFont", "third");
+            Assert.Same(content.getFontById("second"), content.getFontByIndex(2));
 
             content.addColor(Color.Crimson, "danger");
             Assert.Equal(Color.Crimson, content.getColorById("danger"));
@@ -45,8 +47,10 @@ public class ContentTests
             Assert.Null(content.getTextureById("halves"));
             Assert.Null(content.getFontById("default_Font"));
             Assert.Null(content.getEffectById("merge"));
-            // The disposed texture is still in the game's content cache: start the next test afresh.
-            game.Content.Unload();
+            Texture2D again = content.loadTextureImmediately("Textures/halves");
+            Assert.False(again.IsDisposed);
+            again.GetData(pixels);
+            Assert.Equal(Color.Red, pixels[0]);
         });
     }
 }

@@ -24,6 +24,8 @@ public class DebugToolTests
             slicer.Bar1.start(Color.Red);
             Thread.Sleep(3);
             slicer.Bar1.stop();
+            slicer.Bar1.stop();
+            Assert.Single(slicer.Bar1.duration);
             slicer.drawCycleBar.start(Color.Blue);
             Thread.Sleep(3);
             slicer.drawCycleBar.stop();

@@ -39,6 +39,29 @@ public class Graphics3DTests
         return c.R + c.G + c.B > 60;
     }
 
+    /// <summary>
+    /// One mesh of two parts that share a vertex buffer and an index buffer: a unit square from x
+    /// -2 and one from x 1, facing the camera; the second part's indices count from its vertex
+    /// offset.
+    /// </summary>
+    static Model sharedBufferModel(GraphicsDevice device)
+    {
+        var vertices = new VertexPositionNormalTexture[8];
+        for (int i = 0; i < 8; i++)
+            vertices[i] = new VertexPositionNormalTexture(new Vector3((i < 4 ? -2 : 1) + (i % 4 == 1 || i % 4 == 2 ? 1 : 0), i % 4 < 2 ? 0.5f : -0.5f, 0), Vector3.Backward, Vector2.Zero);
+        var vertexBuffer = new VertexBuffer(device, typeof(VertexPositionNormalTexture), 8, BufferUsage.None);
+        vertexBuffer.SetData(vertices);
+        var indexBuffer = new IndexBuffer(device, IndexElementSize.SixteenBits, 12, BufferUsage.None);
+        indexBuffer.SetData(new short[] { 0, 1, 2, 0, 2, 3, 0, 1, 2, 0, 2, 3 });
+        var parts = new List<ModelMeshPart>();
+        for (int p = 0; p < 2; p++)
+            parts.Add(new ModelMeshPart { VertexBuffer = vertexBuffer, IndexBuffer = indexBuffer, VertexOffset = p * 4, NumVertices = 4, StartIndex = p * 6, PrimitiveCount = 2 });
+        var mesh = new ModelMesh(device, parts);
+        foreach (ModelMeshPart part in parts)
+            part.Effect = new BasicEffect(device);
+        return new Model(device, new List<ModelBone> { new ModelBone() }, new List<ModelMesh> { mesh });
+    }
+
     [Fact]
     public void CameraBuildsTheViewAndProjectionItDescribes()
     {
@@ -175,6 +198,13 @@ public class Graphics3DTests
             Assert.InRange(front.R, 120, 135);
             Assert.Equal(255, front.B);
 
+            clear3D(g);
+            g.drawModelsNormals(sharedBufferModel(g.graphicsDevice), Vector3.Zero, Vector3.Zero, 1);
+            at = pixels(g);
+            Assert.Equal(255, at(100, 120).B);
+            Assert.Equal(255, at(220, 120).B);
+            Assert.Equal(Color.Black, at(160, 120));
+
             Model withEffect = content.loadModelImmediatelyWithEffect("Models/cube", g.normalDepthRenderEffect);
             Assert.Same(cube, withEffect);
             Assert.All(withEffect.Meshes[0].MeshParts, part => Assert.Same(g.normalDepthRenderEffect, part.Effect));
@@ -214,6 +244,27 @@ public class Graphics3DTests
             Assert.InRange(left, 135, 150);
             Assert.True(at(left, 120).B < 200);
             Assert.Equal(255, at(160, 120).B);
+
+            // Both parts of a shared buffer are drawn and masked alike, so their left edges match.
+            Model shared = sharedBufferModel(g.graphicsDevice);
+            clear3D(g);
+            batch.begin(g.normalDepthRenderEffect);
+            batch.draw(shared, Matrix.Identity);
+            batch.end();
+            Assert.Equal(255, pixels(g)(220, 120).B);
+            clear3D(g);
+            batch.begin(g.normalDepthRenderEffect, g.normalDepthRenderEffect);
+            batch.draw(shared, Matrix.Identity);
+            batch.end();
+            at = pixels(g);
+            Func<int, Color> firstLit = x =>
+            {
+                while (at(x, 120).B <= 100)
+                    x++;
+                return at(x, 120);
+            };
+            Assert.Equal(firstLit(0), firstLit(160));
+            Assert.InRange(firstLit(160).B, 150, 220);
         });
     }
 

@@ -137,6 +137,11 @@ public class MenuTests
             lone.applyInput(cMenu.MenuInput.enter);
             Assert.Equal("Continue", lone.selectedItem.menuEntry);
             Assert.Equal("go", lone.returnMessage);
+            var notice = new cMenu(new Rectangle(0, 0, 320, 200), font, Color.White, Color.Yellow, cMenu.SelectedMenuItemEffect.none);
+            notice.buildSimpleMenu(0, new[] { "Saved" }, new[] { RT.nonSelectable }, new[] { "note" });
+            notice.applyInput(cMenu.MenuInput.enter);
+            Assert.Equal(0, notice.currentDepth);
+            Assert.Equal("Saved", notice.selectedItem.menuEntry);
 
             menu.changeDepth(7, false);
             Assert.Equal(-1, menu.selectedItem.depth);

@@ -162,6 +162,24 @@ public class ParticleTests
             engine.update(tick);
             Assert.DoesNotContain(moving, definition[0].Emitters[0]);
 
+            // A burst larger than the ring goes round it and keeps the newest particles.
+            var burst = emit(engine, new cEmitterInstance(at, Vector3.Zero, Vector3.Up, 2, Color.Red, 1, 1, 10, 10), 0);
+            burst.fireParticles(25);
+            Assert.Equal(10, burst.AliveParticles);
+            Assert.Equal(5, burst.CreationIndex);
+
+            // Nothing is fired before the emitter is alive, nor while it is hidden.
+            var unborn = new cEmitterInstance(at, Vector3.Zero, Vector3.Up, 2, Color.Red, 1, 1, 10, 10);
+            unborn.update(tick);
+            Assert.Equal(0, unborn.AliveParticles);
+            var hidden = emit(engine, new cEmitterInstance(at, Vector3.Zero, Vector3.Up, 2, Color.Red, 1, 1, 10, 10), 0);
+            hidden.Hidden = true;
+            engine.update(tick);
+            Assert.Equal(0, hidden.AliveParticles);
+            hidden.Hidden = false;
+            engine.update(tick);
+            Assert.Equal(1, hidden.AliveParticles);
+
             var reserved = new cExplosionEmitterInstance(at, 1, 3, Color.Orange, 1, 0.5f, 8);
             Assert.Same(reserved, engine.addReservedEmitterInstance("spark", reserved, 0, 1));
             Assert.Contains(reserved, engine.ReservedInstances);
@@ -233,6 +251,21 @@ public class ParticleTests
 
             right.Hidden = true;
             Assert.All(drawn(2), c => Assert.Equal(Color.Black, c));
+
+            // Each pass of a two-pass technique draws every live particle, those that wrapped
+            // round the ring too: slots 2 and 3 hold the third and fourth, 0 and 1 the newest.
+            engine.setEffect(game.Content.Load<Effect>("Effects/TwoPassParticles"));
+            var row = new cEmitterInstance(Vector3.Zero, Vector3.Zero, Vector3.Zero, 0, new Color(60, 0, 0), 1, 100, 4, 10);
+            engine.addEmitterInstance("spark", row, 0);
+            left.Hidden = true;
+            for (int i = 0; i < 6; i++)
+            {
+                row.Position = new Vector3(-2.25f + 0.9f * i, 0, 0);
+                engine.update(tick);
+            }
+            Assert.Equal(2, row.LockIndex);
+            Color[] twice = drawn(0);
+            Assert.All(new[] { 151, 183, 215, 247 }, x => Assert.Equal(120, twice[120 * 320 + x].R));
         });
     }
 }
