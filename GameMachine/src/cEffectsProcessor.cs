@@ -138,7 +138,7 @@ namespace GameMachine
         
             
             if (blink_currentPhase != BlinkPhases.inactive)
-                gProcessor.spriteBatch.Draw(colorOverlay, screenArea, new Color((int)blinkColor.R,(int) blinkColor.G,(int) blinkColor.B, (byte)(255 * blink_alpha)));            
+                gProcessor.spriteBatch.Draw(colorOverlay, screenArea, new Color(blinkColor.R, blinkColor.G, blinkColor.B, (byte)(255 * blink_alpha)));            
 
 
             // An alpha of 0 means no overlay was requested this frame.

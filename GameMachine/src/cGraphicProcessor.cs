@@ -373,7 +373,7 @@ namespace GameMachine {
             // The aspect ratio is the back buffer width over its height, e.g. 1280/720 ≈ 1.78.
             _cameraProjection = Matrix.CreatePerspectiveFieldOfView(
 				FIELD_OF_VIEW,
-				(float)SCREEN_WIDTH / (float)SCREEN_HEIGHT,
+				(float)SCREEN_WIDTH / SCREEN_HEIGHT,
 				NEAR_CLIP_PLANE,
 				FAR_CLIP_PLANE);
             #endregion
@@ -499,7 +499,7 @@ namespace GameMachine {
         {
             _cameraProjection = Matrix.CreatePerspectiveFieldOfView(
 			    MathHelper.ToRadians(newField),
-			    (float)SCREEN_WIDTH / (float)SCREEN_HEIGHT,
+			    (float)SCREEN_WIDTH / SCREEN_HEIGHT,
 			    NEAR_CLIP_PLANE,
 			    FAR_CLIP_PLANE);
             // FIELD_OF_VIEW is stored in radians while newField is given in degrees, e.g. 80 gives
@@ -515,7 +515,7 @@ namespace GameMachine {
         {
             _cameraProjection = Matrix.CreatePerspectiveFieldOfView(
 			    MathHelper.ToRadians(newField),
-			    (float)SCREEN_WIDTH / (float)SCREEN_HEIGHT,
+			    (float)SCREEN_WIDTH / SCREEN_HEIGHT,
 			    nearClipPlane,
 			    farClipPlane);
             NEAR_CLIP_PLANE = nearClipPlane;
@@ -734,7 +734,7 @@ namespace GameMachine {
 						    0,//min vertex index for vertices used
                             cachedPrimitive.verticesCount,//num vertices used
 						    0,//position to start reading from the index buffer
-                            (int)cachedPrimitive.triangleCount);
+                            cachedPrimitive.triangleCount);
                 }
             }
         }
@@ -754,7 +754,7 @@ namespace GameMachine {
 						0,/*min vertex index for vertices used*/
                         cachedPrimitive.verticesCount,/*num vertices used*/
 						0,/*position to start reading from the index buffer*/
-                        (int)cachedPrimitive.triangleCount);
+                        cachedPrimitive.triangleCount);
                 }
             }
         }
@@ -790,7 +790,7 @@ namespace GameMachine {
 					0,/*min vertex index for vertices used*/
                     primitive.verticesCount,/*num vertices used*/
 					0,/*position to start reading from the index buffer*/
-                    (int)primitive.triangleCount);
+                    primitive.triangleCount);
             }
 		}
 

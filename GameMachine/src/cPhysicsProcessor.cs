@@ -70,7 +70,7 @@ namespace GameMachine
                     // Keeps the first impact speed of a landing. It is cleared only while
                     // airborne, so repeated grounded frames do not overwrite it with zero.
                     if (param.basicGravityModule.impactSpeed == 0)
-                        param.basicGravityModule.impactSpeed = (float)Math.Abs(param.linearVelocity.Y);
+                        param.basicGravityModule.impactSpeed = Math.Abs(param.linearVelocity.Y);
                     param.linearVelocity.Y = 0;
                 }
             }

@@ -17,7 +17,7 @@ namespace GameMachine
             vertexBuffer = new VertexBuffer(gDevice, typeof(VertexPositionNormalTexture),4,BufferUsage.WriteOnly);
             indexBuffer = new IndexBuffer(gDevice, typeof(short),6,BufferUsage.WriteOnly);
                                        
-            _triangleCount = (int)(2);
+            _triangleCount = 2;
             _verticesCount = 4;
             
 

@@ -68,7 +68,7 @@ namespace GameMachine
                 particles[_creationIndex * 4 + j].creationTime = this._age;
                 // Every quad gets a random colour and emissionColor is ignored; Next(255) gives 0
                 // to 254.
-                particles[_creationIndex * 4 + j].color = new Color((int)((byte)randomNumber.Next(255)), (int)((byte)randomNumber.Next(255)), (int)((byte)randomNumber.Next(255)));
+                particles[_creationIndex * 4 + j].color = new Color((byte)randomNumber.Next(255), (byte)randomNumber.Next(255), (byte)randomNumber.Next(255));
             }
         }
         #endregion
