@@ -847,8 +847,7 @@ namespace GameMachine {
 			}
             spriteBatch.End();
 
-            Texture2D temp1 = tempTexture;
-            tempTexture = null;
+            Texture2D horizontalStrip = tempTexture;
 
             tempTexture = new RenderTarget2D(graphicsDevice, textureWidth, textureHeight);
             graphicsDevice.SetRenderTarget(tempTexture);
@@ -861,23 +860,19 @@ namespace GameMachine {
             /// Draw in Vertical Direction
             for (int i = 0; i < yRepeat; i++) {
                 rect.Y = i * rectHeight;
-                spriteBatch.Draw(temp1, rect, Microsoft.Xna.Framework.Color.White);
+                spriteBatch.Draw(horizontalStrip, rect, Microsoft.Xna.Framework.Color.White);
             }
             spriteBatch.End();
             // The horizontal strip is not needed once it is tiled down the texture.
-            temp1.Dispose();
+            horizontalStrip.Dispose();
 
             // Drawing returns to the base target here, not to the target that was set before the
             // call.
             setBaseRenderTarget();
-            Texture2D returnTexture = new Texture2D(graphicsDevice, textureWidth, textureHeight);
 
-            // The returned texture is the render target itself, and the texture made above is
-            // released; a render target's contents may be lost when the device is lost or reset.
-            returnTexture.Dispose();
-            returnTexture = tempTexture;
-
-            return returnTexture;
+            // The returned texture is the render target itself; a render target's contents may be
+            // lost when the device is lost or reset.
+            return tempTexture;
 			#endregion
 		}
 		#endregion

@@ -96,13 +96,11 @@ namespace GameMachine
 
         public cEmitterInstance addEmitterInstance(string definitionID, cEmitterInstance emitterInstance, int depthLevel)
         {
-            bool flag = false;
             // Stops at the first definition with a matching ID; a duplicate ID is never reached.
-            for (int i = 0; i != emitterDefinitions.Count && (!flag); ++i)
+            for (int i = 0; i != emitterDefinitions.Count; ++i)
             {
                 if (emitterDefinitions[i].DefinitionID == definitionID)
                 {
-                    flag = true;
                     // Recycled instances go through recycleInstance so existing buffers can be
                     // reused instead of created.
                     if (!emitterInstance.Recycled)
@@ -121,12 +119,10 @@ namespace GameMachine
 
         public cEmitterInstance addReservedEmitterInstance(string definitionID, cEmitterInstance emitterInstance, int reservedSlot, int depthLevel)
         {
-            bool flag = false;
-            for (int i = 0; i != emitterDefinitions.Count && (!flag); ++i)
+            for (int i = 0; i != emitterDefinitions.Count; ++i)
             {
                 if (emitterDefinitions[i].DefinitionID == definitionID)
                 {
-                    flag = true;
                     cEmitterInstance instance = emitterDefinitions[i].createReservedInstance(graphicsProcessor.graphicsDevice, emitterInstance, depthLevel);
                     _reservedInstances.Add(instance);
                     return instance;
