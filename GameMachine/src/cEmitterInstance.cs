@@ -337,7 +337,7 @@ namespace GameMachine
                 // Offsets are in bytes, with 36 bytes per vertex, and this size must equal the
                 // Particle vertex layout. NoOverwrite leaves vertices already being drawn
                 // untouched.
-                vBuffer.SetData<Particle>(tmpCreationIndex * 4 * 36, particles, tmpCreationIndex * 4, tmpNewParticlesCount * 4, 36, SetDataOptions.NoOverwrite);
+                vBuffer.SetData<Particle>(tmpCreationIndex * 4 * Particle.size, particles, tmpCreationIndex * 4, tmpNewParticlesCount * 4, Particle.size, SetDataOptions.NoOverwrite);
             }
             else
             {
@@ -347,9 +347,9 @@ namespace GameMachine
                 tmpNewParticlesCount -= firstPortionSize;
                 //Setup second half of the VB
                 if (tmpNewParticlesCount > 0)
-                    vBuffer.SetData<Particle>(tmpCreationIndex * 4 * 36, particles, tmpCreationIndex * 4, tmpNewParticlesCount * 4, 36, SetDataOptions.NoOverwrite);
+                    vBuffer.SetData<Particle>(tmpCreationIndex * 4 * Particle.size, particles, tmpCreationIndex * 4, tmpNewParticlesCount * 4, Particle.size, SetDataOptions.NoOverwrite);
                 //Setup first half
-                vBuffer.SetData<Particle>(0, particles, 0, firstPortionSize * 4, 36, SetDataOptions.NoOverwrite);
+                vBuffer.SetData<Particle>(0, particles, 0, firstPortionSize * 4, Particle.size, SetDataOptions.NoOverwrite);
             }
         }
         /// <summary>

@@ -48,28 +48,29 @@ namespace GameMachine
 
         public void requestService(byte serviceCode)
         {
-            // Bits already set stay set, so requested services add up over calls. Bits 128, 8, 4
-            // and 1 create the modules; other bits only change the mask.
+            // Bits already set stay set, so requested services add up over calls. The gravity,
+            // inertial movement, automate movement and inverted gravity bits create the modules;
+            // other bits only change the mask.
             _requestedServices |= serviceCode;
             
             // Build services
-            if ((requestedServices & 128) == 128 && _basicGravityModule == null)
+            if ((requestedServices & cPhysicsProcessor.SC_BasicGravityCalculation) == cPhysicsProcessor.SC_BasicGravityCalculation && _basicGravityModule == null)
             {
                 _basicGravityModule = new cPhysModule_BasicGravity();
             }
 
-            if ((requestedServices & 8) == 8 && inertialMovementModule == null)
+            if ((requestedServices & cPhysicsProcessor.SC_inertialMovement) == cPhysicsProcessor.SC_inertialMovement && inertialMovementModule == null)
             {
                 inertialMovementModule = new cPhysModule_InertialMovement();
             }
 
-            if ((requestedServices & 4) == 4
+            if ((requestedServices & cPhysicsProcessor.SC_automateMovement) == cPhysicsProcessor.SC_automateMovement
                 && _automateMovementModule == null)
             {
                 _automateMovementModule = new cPhysModule_AutomateMovement();
             }
 
-            if ((requestedServices & 1) == 1 
+            if ((requestedServices & cPhysicsProcessor.SC_InvertedGravityCalculation) == cPhysicsProcessor.SC_InvertedGravityCalculation 
                 && _invertedGravityModule == null)
             {
                 _invertedGravityModule = new cPhysModule_InvertedGravity();
@@ -114,23 +115,23 @@ namespace GameMachine
             // are kept and reused when the bit is set again.
             _requestedServices &= (byte)(~serviceCode);
 
-            if ((serviceCode & 128) == 128 && _basicGravityModule == null)
+            if ((serviceCode & cPhysicsProcessor.SC_BasicGravityCalculation) == cPhysicsProcessor.SC_BasicGravityCalculation && _basicGravityModule == null)
             {
                 _basicGravityModule = null;
             }
 
-            if ((serviceCode & 8) == 8 && inertialMovementModule == null)
+            if ((serviceCode & cPhysicsProcessor.SC_inertialMovement) == cPhysicsProcessor.SC_inertialMovement && inertialMovementModule == null)
             {
                 inertialMovementModule = null;
             }
 
-            if ((serviceCode & 4) == 4
+            if ((serviceCode & cPhysicsProcessor.SC_automateMovement) == cPhysicsProcessor.SC_automateMovement
                 && _automateMovementModule == null)
             {
                 _automateMovementModule = null;
             }
 
-            if ((serviceCode & 1) == 1
+            if ((serviceCode & cPhysicsProcessor.SC_InvertedGravityCalculation) == cPhysicsProcessor.SC_InvertedGravityCalculation
                 && _invertedGravityModule == null)
             {
                 _invertedGravityModule = null;
