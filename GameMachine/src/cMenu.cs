@@ -237,9 +237,9 @@ namespace GameMachine
         /// Selects the first selectable item at the new depth. If there is none, a placeholder item
         /// at depth -1 is selected so selectedItem is never null.
         /// </summary>
-        public void changeDepth(Int16 depthLevel, bool goindBack)
+        public void changeDepth(Int16 depthLevel, bool goingBack)
         {
-            if (!goindBack)
+            if (!goingBack)
             {
                 depthHistory.Add(currentDepth);
             }

@@ -62,14 +62,14 @@ namespace GameMachine
             this.spacesCount = spaces;
             _itemClass = MenuItemClass.selection;
 
-            cMenuItem_Selection feirstSelectionElement;
+            cMenuItem_Selection firstSelectionElement;
             // Each later selection item at the same depth pads its name so that its '<' lines up
             // with that of the first selection item in the menu.
-            feirstSelectionElement = (cMenuItem_Selection)parentMenu.getFirstElementOfType(MenuItemClass.selection, menuDepth);
-            if (feirstSelectionElement != null)
+            firstSelectionElement = (cMenuItem_Selection)parentMenu.getFirstElementOfType(MenuItemClass.selection, menuDepth);
+            if (firstSelectionElement != null)
             {
                 float posOffset;
-                string firstElementToDisplay = feirstSelectionElement.getTextToDisplay(false, out posOffset);
+                string firstElementToDisplay = firstSelectionElement.getTextToDisplay(false, out posOffset);
                 int selectionMarkerIndex = 0;
                 // This finds the position of '<'. If it is absent, the index ends at the string's
                 // length, and the whole string is used as the target width.
